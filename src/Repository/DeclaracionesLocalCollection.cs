@@ -872,6 +872,7 @@ namespace TorviNix.S1.PDN.Repository
             situacionPatrimonial.Add("datosEmpleoCargoComision");
             situacionPatrimonial.Add("experienciaLaboral");
             situacionPatrimonial.Add("ingresos");
+            situacionPatrimonial.Add("actividadAnualAnterior");
             situacionPatrimonial.Add("bienesInmuebles");
             situacionPatrimonial.Add("vehiculos");
             situacionPatrimonial.Add("bienesMuebles");
