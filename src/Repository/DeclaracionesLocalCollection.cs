@@ -250,7 +250,7 @@ namespace TorviNix.S1.PDN.Repository
                         if (documento.Name.Equals("participacion") ||
                             documento.Name.Equals("participacionTomaDecisiones")||
                             documento.Name.Equals("apoyos") ||
-                            documento.Name.Equals("representaciones") ||
+                            documento.Name.Equals("representacion") ||
                             documento.Name.Equals("clientesPrincipales") ||
                             documento.Name.Equals("beneficiosPrivados") ||
                             documento.Name.Equals("fideicomisos"))

@@ -19,7 +19,7 @@ namespace TorviNix.S1.PDN.Tests
             var sinFirmar = ServicioFixture.Firmada();
             sinFirmar["firmada"] = false;
             var (estado, cuerpo) = await servicio.Publicar(
-                ServicioFixture.Firmada(), ServicioFixture.Firmada(tipo: "MODIFICACION"), sinFirmar);
+                ServicioFixture.Firmada(), ServicioFixture.Firmada(", representacion: { representacion: [] }", "MODIFICACION"), sinFirmar);
 
             Assert.Equal(200, estado);
             Assert.Equal(2, (int)cuerpo["pagination"]["total"]);
@@ -30,6 +30,8 @@ namespace TorviNix.S1.PDN.Tests
             Assert.Equal("2024-05-10T14:23:45Z", (string)metadata["actualizacion"]);
             Assert.Equal("Institución de ejemplo", (string)metadata["institucion"]);
             Assert.Equal("MODIFICACIÓN", (string)resultados[1]["metadata"]["tipo"]);
+            Assert.False((bool)metadata["actualizacionConflictoInteres"]);
+            Assert.True((bool)resultados[1]["metadata"]["actualizacionConflictoInteres"]);
             var datosGenerales = resultados[0]["declaracion"]["situacionPatrimonial"]["datosGenerales"];
             Assert.Equal("ANA", (string)datosGenerales["nombre"]);
             Assert.Null(datosGenerales["curp"]);
