@@ -70,9 +70,6 @@ namespace MongoStandIn
                         await flujo.WriteAsync(Responder(mensaje, conexion));
                     }
                 }
-                catch (EndOfStreamException)
-                {
-                }
                 catch (IOException)
                 {
                 }
