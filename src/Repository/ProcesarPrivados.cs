@@ -197,15 +197,10 @@ namespace TorviNix.S1.PDN.Repository
                                 obtenerDeclarante = beneficiariosPrograma(beneficiarioarray[0].ToBsonDocument().GetElement("beneficiariosPrograma").Value.AsBsonArray);
                             else
                                 obtenerDeclarante = beneficiariosPrograma(beneficiarioarray);
-                            // The item is added once per beneficiario entry, e.g. two entries give
-                            // two copies.
-                            for (int i = 0; i < beneficiarioarray.Count(); i++)
+                            if (obtenerDeclarante)
                             {
-                                if (obtenerDeclarante)
-                                {
-                                    var nuevoDocument = recursivo(item.ToBsonDocument());
-                                    nuevodocument.Add(nuevoDocument);
-                                }
+                                var nuevoDocument = recursivo(item.ToBsonDocument());
+                                nuevodocument.Add(nuevoDocument);
                             }
                         }
                     }
@@ -236,8 +231,7 @@ namespace TorviNix.S1.PDN.Repository
         }
 
         /// <summary>
-        /// True only for one or two entries whose first valor is "DECLARANTE" or "OTRO"; the loop
-        /// re-checks index 0 each pass, so it decides on the first entry alone.
+        /// True only for one or two entries of which one has valor "DECLARANTE" or "OTRO".
         /// </summary>
         public bool beneficiariosPrograma(BsonArray beneficiario)
         {
@@ -246,7 +240,7 @@ namespace TorviNix.S1.PDN.Repository
             {
                 if (beneficiario.Count() <= 2)
                 {
-                    if (beneficiario[0].ToBsonDocument().GetElement("valor").Value.Equals("DECLARANTE") || beneficiario[0].ToBsonDocument().GetElement("valor").Value.Equals("OTRO"))
+                    if (beneficiario[i].ToBsonDocument().GetElement("valor").Value.Equals("DECLARANTE") || beneficiario[i].ToBsonDocument().GetElement("valor").Value.Equals("OTRO"))
                     {
                         respuesta = true;
                         break;

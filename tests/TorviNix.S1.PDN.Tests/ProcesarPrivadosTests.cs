@@ -41,9 +41,10 @@ namespace TorviNix.S1.PDN.Tests
                     "{ n: 2, titular: [ { valor: 'CÓNYUGE' } ] }, { n: 3, titular: [ { valor: 'DECLARANTE' }, { valor: 'CÓNYUGE' } ] } ] }"),
                 ("situacionPatrimonial", "vehiculos", "{ vehiculo: [ { n: 1, titular: [ { valor: 'CÓNYUGE' } ] } ] }"),
                 ("interes", "participacion", "{ participacion: [ { n: 1, tipoRelacion: 'DECLARANTE' }, { n: 2, tipoRelacion: 'PAREJA' } ] }"),
-                ("interes", "beneficiosPrivados", "{ beneficio: [ { n: 1, tipoRelacion: 'PAREJA' } ] }"),
                 ("interes", "apoyos", "{ apoyo: [ { n: 1, beneficiarioPrograma: { valor: 'DECLARANTE' } }, " +
-                    "{ n: 2, beneficiarioPrograma: { valor: 'OTRO(A)' } }, { n: 3, beneficiarioPrograma: { valor: 'HIJO(A)' } } ] }"));
+                    "{ n: 2, beneficiarioPrograma: { valor: 'OTRO(A)' } }, { n: 3, beneficiarioPrograma: { valor: 'HIJO(A)' } } ] }"),
+                ("interes", "beneficiosPrivados", "{ beneficio: [ { n: 1, tipoRelacion: 'PAREJA' }, { n: 2, beneficiario: [ { valor: 'CÓNYUGE' }, { valor: 'DECLARANTE' } ] }, " +
+                    "{ n: 3, beneficiario: [ { valor: 'HIJO(A)' } ] } ] }"));
 
             var publica = Assert.Single(new ProcesarPrivados().ObtenerPublicos(new List<BsonDocument> { declaracion }));
 
@@ -56,7 +57,7 @@ namespace TorviNix.S1.PDN.Tests
             Assert.Empty(situacion["vehiculos"]["vehiculo"].AsBsonArray);
             Assert.True(situacion["vehiculos"]["ninguno"].AsBoolean);
             Assert.Equal(new[] { 1 }, Numeros(interes["participacion"]["participacion"]));
-            Assert.Equal(new[] { 1 }, Numeros(interes["beneficiosPrivados"]["beneficio"]));
+            Assert.Equal(new[] { 1, 2 }, Numeros(interes["beneficiosPrivados"]["beneficio"]));
             Assert.Equal(new[] { 1, 2 }, Numeros(interes["apoyos"]["apoyo"]));
         }
 
