@@ -60,25 +60,12 @@ namespace MongoStandIn
             {
                 throw new NotSupportedException("Unsupported expression: " + expresion);
             }
-            BsonValue valor = documento;
-            foreach (var parte in expresion[0].AsString.Substring(1).Split('.'))
+            BsonValue valor = documento.GetValue(expresion[0].AsString.Substring(1), BsonNull.Value);
+            if (valor.BsonType != BsonType.ObjectId && valor.BsonType != BsonType.String)
             {
-                valor = valor.IsBsonDocument ? valor.AsBsonDocument.GetValue(parte, BsonNull.Value) : BsonNull.Value;
+                throw new NotSupportedException("Unsupported conversion from " + valor.BsonType + " to string");
             }
-            switch (valor.BsonType)
-            {
-                case BsonType.Null:
-                    return BsonNull.Value;
-                case BsonType.ObjectId:
-                case BsonType.String:
-                case BsonType.Int32:
-                case BsonType.Int64:
-                    return valor.ToString();
-                case BsonType.Boolean:
-                    return valor.AsBoolean ? "true" : "false";
-                default:
-                    throw new NotSupportedException("Unsupported conversion from " + valor.BsonType + " to string");
-            }
+            return valor.ToString();
         }
 
         private static bool Cumple(BsonDocument documento, BsonElement condicion)

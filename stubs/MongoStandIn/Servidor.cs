@@ -154,7 +154,6 @@ namespace MongoStandIn
                 switch (nombre)
                 {
                     case "isMaster":
-                    case "ismaster":
                     case "hello":
                         return new BsonDocument
                         {
