@@ -809,7 +809,7 @@ namespace TorviNix.S1.PDN.Repository
                 .Exclude("datosCurricularesDeclarante.aclaracionesObservaciones")
                 .Exclude("experienciaLaboral.aclaracionesObservaciones")
                 .Exclude("datosPareja")
-                .Exclude("datosDependientesEconomicos")
+                .Exclude("datosDependienteEconomico")
                 .Exclude("ingresos.ingresoMensualNetoParejaDependiente")
                 .Exclude("ingresos.ingresoAnualNetoParejaDependiente")
                 .Exclude("ingresos.aclaracionesObservaciones")

@@ -19,7 +19,7 @@ namespace TorviNix.S1.PDN.Tests
             var sinFirmar = ServicioFixture.Firmada();
             sinFirmar["firmada"] = false;
             var (estado, cuerpo) = await servicio.Publicar(
-                ServicioFixture.Firmada(", inversiones: { inversion: [ { titular: [ { valor: 'DECLARANTE' } ], numeroCuentaContrato: '0123' } ] }"), ServicioFixture.Firmada(", representacion: { representacion: [] }", "MODIFICACION"), sinFirmar);
+                ServicioFixture.Firmada(", inversiones: { inversion: [ { titular: [ { valor: 'DECLARANTE' } ], numeroCuentaContrato: '0123' } ] }, datosDependienteEconomico: { dependienteEconomico: [ { nombre: 'PEDRO' } ] }"), ServicioFixture.Firmada(", representacion: { representacion: [] }", "MODIFICACION"), sinFirmar);
 
             Assert.Equal(200, estado);
             Assert.Equal(2, (int)cuerpo["pagination"]["total"]);
@@ -37,6 +37,7 @@ namespace TorviNix.S1.PDN.Tests
             Assert.Null(datosGenerales["curp"]);
             var inversion = resultados[0]["declaracion"]["situacionPatrimonial"]["inversiones"]["inversion"].AsArray();
             Assert.Null(Assert.Single(inversion)["numeroCuentaContrato"]);
+            Assert.Empty(resultados[0]["declaracion"]["situacionPatrimonial"]["datosDependienteEconomico"]["dependienteEconomico"].AsArray());
         }
 
         [Fact]
