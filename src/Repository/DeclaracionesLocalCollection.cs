@@ -500,9 +500,9 @@ namespace TorviNix.S1.PDN.Repository
                 {
                    
                         string nombreTipo = nombreElemento;
-                        // Set before descending and never restored afterwards. After a nested
-                        // document returns, later siblings see the name of the last sub-document
-                        // entered.
+                        // Set before descending and restored once the nested document returns,
+                        // so later siblings see the name of the document they are in.
+                        string padreAnterior = padre;
                         padre = nombreElemento;
 
                     // Monthly names are kept for INICIAL. MODIFICACION uses the annual name and
@@ -568,6 +568,7 @@ namespace TorviNix.S1.PDN.Repository
                     
 
                     resultado.AddRange(new BsonDocument(nombreTipo, await this.recursivo(elemento.Value.ToBsonDocument())));
+                    padre = padreAnterior;
                     
                 }
                 else if (elemento.Value.IsBsonArray)

@@ -58,8 +58,8 @@ namespace TorviNix.S1.PDN.Tests
                 "{ n: 4, tipoRelacion: 'DECLARANTE', tipoOperacion: null, porcentajeParticipacion: 5 } ] }" +
                 ", inversiones: { ninguno: true, inversion: [ { tipoInversion: 'BANCARIA' } ] }" +
                 ", vehiculos: { vehiculo: [ { titular: [ { valor: 'DECLARANTE' } ], formaPago: 'NO_APLICA' } ] }" +
-                ", bienesInmuebles: { bienInmueble: [ { titular: [ { valor: 'DECLARANTE' } ], formaPago: 'CREDITO', valorConformeA: 'ESCRITURA_PUBLICA', " +
-                "superficieTerreno: { valor: 120.4, unidad: 'M2' }, motivoBaja: null, tipoInmueble: null } ] }"));
+                ", bienesInmuebles: { bienInmueble: [ { formaPago: 'CREDITO', valorConformeA: 'ESCRITURA_PUBLICA', " +
+                "superficieTerreno: { valor: 120.4, unidad: 'M2' }, titular: [ { valor: 'DECLARANTE' } ], motivoBaja: null, tipoInmueble: null } ] }"));
 
             Assert.Equal(200, estado);
             var resultado = cuerpo["results"][0];
