@@ -40,7 +40,6 @@ namespace TorviNix.S1.PDN.Models
         /// </summary>
         [Required]
         [DataMember(Name = "hasNextPage")]
-        [MinLength(1)]
         public bool hasNextPage { get; set; }
 
         /// <summary>

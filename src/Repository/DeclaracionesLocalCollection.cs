@@ -425,10 +425,11 @@ namespace TorviNix.S1.PDN.Repository
         {
 
             BsonArray resultado = new BsonArray();
-            foreach (BsonDocument element in bsonArray)
+            foreach (BsonValue item in bsonArray)
             {
-                if (element.IsBsonDocument)
+                if (item.IsBsonDocument)
                 {
+                    BsonDocument element = item.AsBsonDocument;
                     // nombreElemento is the array's field name, passed down unchanged to nested
                     // arrays, so the participation rule applies at every depth under it.
                     if (nombreElemento.Equals("participacion"))
@@ -471,10 +472,10 @@ namespace TorviNix.S1.PDN.Repository
                     }
                     
                 }
-                else if (element.IsBsonArray)
+                else if (item.IsBsonArray)
                 {
                    
-                        resultado.Add(await recursivoArray(element.AsBsonArray, nombreElemento));
+                        resultado.Add(await recursivoArray(item.AsBsonArray, nombreElemento));
                 }
             }
 

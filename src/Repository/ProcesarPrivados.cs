@@ -118,7 +118,7 @@ namespace TorviNix.S1.PDN.Repository
                     // Scalar values under this name are not copied into the output.
                     if (nombre.Equals("situacionPersonalEstadoCivil"))
                     {
-                        var elemento = element.Value.ToBsonDocument().GetElement("valor").Value;
+                        var elemento = element.Value;
                     }
                     else
                     {
@@ -190,8 +190,8 @@ namespace TorviNix.S1.PDN.Repository
                         {
                             var beneficiarioarray = beneficiario.AsBsonArray;
                             // Only the first beneficiario is checked for a nested
-                            // beneficiariosPrograma array; an empty array throws here.
-                            var validaHerencia = beneficiarioarray[0].ToBsonDocument().TryGetValue("beneficiariosPrograma", out var beneficiarioHerencia);
+                            // beneficiariosPrograma array; an empty array has no declarant.
+                            var validaHerencia = beneficiarioarray.Count > 0 && beneficiarioarray[0].ToBsonDocument().TryGetValue("beneficiariosPrograma", out var beneficiarioHerencia);
                             var obtenerDeclarante = false;
                             if (validaHerencia)
                                 obtenerDeclarante = beneficiariosPrograma(beneficiarioarray[0].ToBsonDocument().GetElement("beneficiariosPrograma").Value.AsBsonArray);

@@ -57,7 +57,7 @@ namespace TorviNix.S1.PDN.Tests
                 "{ n: 3, tipoRelacion: 'DECLARANTE', tipoOperacion: 'OTRA', porcentajeParticipacion: 5 }, " +
                 "{ n: 4, tipoRelacion: 'DECLARANTE', tipoOperacion: null, porcentajeParticipacion: 5 } ] }" +
                 ", inversiones: { ninguno: true, inversion: [ { tipoInversion: 'BANCARIA' } ] }" +
-                ", vehiculos: { vehiculo: [ { titular: [ { valor: 'DECLARANTE' } ], formaPago: 'NO_APLICA' } ] }" +
+                ", vehiculos: { vehiculo: [ { titular: [ { valor: 'DECLARANTE' } ], formaPago: 'NO_APLICA' }, [ { titular: [ { valor: 'DECLARANTE' } ], formaPago: 'CREDITO' } ] ] }" +
                 ", bienesInmuebles: { bienInmueble: [ { formaPago: 'CREDITO', valorConformeA: 'ESCRITURA_PUBLICA', " +
                 "superficieTerreno: { valor: 120.4, unidad: 'M2' }, titular: [ { valor: 'DECLARANTE' } ], motivoBaja: null, tipoInmueble: null } ] }"));
 
@@ -80,6 +80,7 @@ namespace TorviNix.S1.PDN.Tests
             Assert.Empty(inmueble["motivoBaja"].AsObject());
             Assert.Equal("", (string)inmueble["tipoInmueble"]);
             Assert.Equal("NO APLICA", (string)situacion["vehiculos"]["vehiculo"][0]["formaPago"]);
+            Assert.Equal("CRÉDITO", (string)situacion["vehiculos"]["vehiculo"][1][0]["formaPago"]);
         }
     }
 }

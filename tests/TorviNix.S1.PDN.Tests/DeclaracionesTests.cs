@@ -1,5 +1,8 @@
+using System.ComponentModel.DataAnnotations;
+using System.Text.Json;
 using System.Threading.Tasks;
 using MongoDB.Bson;
+using TorviNix.S1.PDN.Models;
 using Xunit;
 
 namespace TorviNix.S1.PDN.Tests
@@ -23,6 +26,8 @@ namespace TorviNix.S1.PDN.Tests
 
             Assert.Equal(200, estado);
             Assert.Equal(2, (int)cuerpo["pagination"]["total"]);
+            var paginacion = cuerpo["pagination"].Deserialize<pagination>(new JsonSerializerOptions(JsonSerializerDefaults.Web));
+            Assert.True(Validator.TryValidateObject(paginacion, new ValidationContext(paginacion), null, true));
             var resultados = cuerpo["results"].AsArray();
             Assert.Equal(2, resultados.Count);
             Assert.Equal(24, ((string)resultados[0]["id"]).Length);

@@ -44,7 +44,7 @@ namespace TorviNix.S1.PDN.Tests
                 ("interes", "apoyos", "{ apoyo: [ { n: 1, beneficiarioPrograma: { valor: 'DECLARANTE' } }, " +
                     "{ n: 2, beneficiarioPrograma: { valor: 'OTRO(A)' } }, { n: 3, beneficiarioPrograma: { valor: 'HIJO(A)' } } ] }"),
                 ("interes", "beneficiosPrivados", "{ beneficio: [ { n: 1, tipoRelacion: 'PAREJA' }, { n: 2, beneficiario: [ { valor: 'CÓNYUGE' }, { valor: 'DECLARANTE' } ] }, " +
-                    "{ n: 3, beneficiario: [ { valor: 'HIJO(A)' } ] } ] }"));
+                    "{ n: 3, beneficiario: [ { valor: 'HIJO(A)' } ] }, { n: 4, beneficiario: [] } ] }"));
 
             var publica = Assert.Single(new ProcesarPrivados().ObtenerPublicos(new List<BsonDocument> { declaracion }));
 
