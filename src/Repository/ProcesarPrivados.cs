@@ -88,24 +88,21 @@ namespace TorviNix.S1.PDN.Repository
                                 // rewritten to the single stored form.
                                 if (mivalor.ToString().Contains("CONCUBINA/CONCUBINARIO/UNI"))
                                 {
-                                    var nuevovalor = mivalor.ToString();
-                                    var nuevovalor2 = nuevovalor;
-                                    mivalor = "";
                                     valor.Remove("valor");
                                     // Inserted at index 0 so "valor" stays the first field of the
                                     // subdocument.
                                     valor.InsertAt(0, new BsonElement("valor", "CONCUBINA/CONCUBINARIO/UNIÓN LIBRE"));
-                                    nuevodocument.AddRange(new BsonDocument(nombre, valor.ToBsonDocument()));
+                                    nuevodocument.AddRange(new BsonDocument(nombre, valor));
                                 }
                                 else
                                 {
-                                    nuevodocument.AddRange(new BsonDocument(nombre, recursivo(valor).ToBsonDocument()));
+                                    nuevodocument.AddRange(new BsonDocument(nombre, recursivo(valor)));
                                 }
                             }
                         }
                         else
                         {
-                            nuevodocument.AddRange(new BsonDocument(nombre, recursivo(element.Value.ToBsonDocument()).ToBsonDocument()));
+                            nuevodocument.AddRange(new BsonDocument(nombre, recursivo(element.Value.ToBsonDocument())));
                         }
                     }
                 }
@@ -118,12 +115,9 @@ namespace TorviNix.S1.PDN.Repository
                     // Scalar values under this name are not copied into the output.
                     if (nombre.Equals("situacionPersonalEstadoCivil"))
                     {
-                        var elemento = element.Value;
                     }
                     else
                     {
-                        var valor = element.Value.ToString();
-                        var valor2 = 0;
                         nuevodocument.AddRange(new BsonDocument(nombre, element.Value));
                     }
                 }
@@ -138,7 +132,7 @@ namespace TorviNix.S1.PDN.Repository
         /// </summary>
         public BsonArray recursivoArray(BsonArray bsonArray, string nombre)
         {
-            BsonArray nuevodocument = new BsonArray();
+            BsonArray nuevoArray = new BsonArray();
             foreach (var item in bsonArray)
             {
                 if (item.IsBsonDocument)
@@ -153,8 +147,7 @@ namespace TorviNix.S1.PDN.Repository
                         {
                             if (arrayTit[0].ToBsonDocument().GetElement("valor").Value.Equals("DECLARANTE"))
                             {
-                                var nuevoDocument = recursivo(item.ToBsonDocument());
-                                nuevodocument.Add(nuevoDocument);
+                                nuevoArray.Add(recursivo(elem));
                             }
                             if (arrayTit[0].ToBsonDocument().GetElement("valor").Value.Equals("CONYUGÉ"))
                             {
@@ -167,18 +160,17 @@ namespace TorviNix.S1.PDN.Repository
                         // Any tipoPersona value counts as non-empty here, so these items are kept.
                         if (!tipoPersona.Equals(""))
                         {
-                            var nuevoDocument = recursivo(item.ToBsonDocument());
-                            nuevodocument.Add(nuevoDocument);
+                            nuevoArray.Add(recursivo(elem));
                         }
                     }
-                    else if (tipoRelacionObjetos.Any(item => tipoRelacionObjetos.Contains(nombre)))
+                    else if (tipoRelacionObjetos.Contains(nombre))
                     {
                         if (elem.TryGetValue("tipoRelacion", out var tipoRelacion))
                         {
                             // Items without tipoRelacion or with any other value are dropped.
                             if (tipoRelacion == "DECLARANTE")
                             {
-                                nuevodocument.Add(recursivo(item.ToBsonDocument()));
+                                nuevoArray.Add(recursivo(elem));
                             }
                         }
 
@@ -191,7 +183,7 @@ namespace TorviNix.S1.PDN.Repository
                             var beneficiarioarray = beneficiario.AsBsonArray;
                             // Only the first beneficiario is checked for a nested
                             // beneficiariosPrograma array; an empty array has no declarant.
-                            var validaHerencia = beneficiarioarray.Count > 0 && beneficiarioarray[0].ToBsonDocument().TryGetValue("beneficiariosPrograma", out var beneficiarioHerencia);
+                            var validaHerencia = beneficiarioarray.Count > 0 && beneficiarioarray[0].ToBsonDocument().TryGetValue("beneficiariosPrograma", out _);
                             var obtenerDeclarante = false;
                             if (validaHerencia)
                                 obtenerDeclarante = beneficiariosPrograma(beneficiarioarray[0].ToBsonDocument().GetElement("beneficiariosPrograma").Value.AsBsonArray);
@@ -199,8 +191,7 @@ namespace TorviNix.S1.PDN.Repository
                                 obtenerDeclarante = beneficiariosPrograma(beneficiarioarray);
                             if (obtenerDeclarante)
                             {
-                                var nuevoDocument = recursivo(item.ToBsonDocument());
-                                nuevodocument.Add(nuevoDocument);
+                                nuevoArray.Add(recursivo(elem));
                             }
                         }
                     }
@@ -212,22 +203,20 @@ namespace TorviNix.S1.PDN.Repository
                         // against "OTRO".
                         if (tipovalor.Equals("DECLARANTE") || tipovalor.Equals("OTRO(A)"))
                         {
-                            var nuevoDocument = recursivo(item.ToBsonDocument());
-                            nuevodocument.Add(nuevoDocument);
+                            nuevoArray.Add(recursivo(elem));
                         }
                     }
                     else
                     {
-                        var nuevoDocument = recursivo(item.ToBsonDocument());
-                        nuevodocument.Add(nuevoDocument);
+                        nuevoArray.Add(recursivo(elem));
                     }
                 }
                 else if (item.IsBsonArray)
                 {
-                    nuevodocument.Add(recursivoArray(item.AsBsonArray, nombre));
+                    nuevoArray.Add(recursivoArray(item.AsBsonArray, nombre));
                 }
             }
-            return nuevodocument;
+            return nuevoArray;
         }
 
         /// <summary>
