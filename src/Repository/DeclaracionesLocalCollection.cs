@@ -99,7 +99,7 @@ namespace TorviNix.S1.PDN.Repository
             }
 
   
-            var miObjeto = await collectionResult.ToListAsync();
+            var declaracionesGuardadas = await collectionResult.ToListAsync();
 
          
             var listaDocumento = new List<object>();
@@ -108,7 +108,7 @@ namespace TorviNix.S1.PDN.Repository
             // Kept outside the loop so the catch block can report the last field name reached when
             // an exception escaped.
             String nombre = "";
-            foreach (var coleccion in miObjeto)
+            foreach (var declaracionGuardada in declaracionesGuardadas)
             {
 
                 try
@@ -133,7 +133,7 @@ namespace TorviNix.S1.PDN.Repository
                     // Fields are handled in stored order. Income renaming in recursivo sees
                     // tipoDeclaracionActual only if tipoDeclaracion is stored before the sections
                     // that use it.
-                    foreach (var documento in coleccion)
+                    foreach (var documento in declaracionGuardada)
                     {
                         nombre = documento.Name;
                        
@@ -162,10 +162,10 @@ namespace TorviNix.S1.PDN.Repository
                             // every other value, including unknown ones, is published as
                             // MODIFICACIÓN.
                             if (documento.Value.ToString().Equals("INICIAL")){
-                                tipo = (documento.Value.ToString());
+                                tipo = documento.Value.ToString();
                             } else
                             {
-                                tipo = (documento.Value.ToString().Equals("CONCLUSION") ? "CONCLUSIÓN":"MODIFICACIÓN");
+                                tipo = documento.Value.ToString().Equals("CONCLUSION") ? "CONCLUSIÓN":"MODIFICACIÓN";
 
                             }
                             
@@ -193,7 +193,7 @@ namespace TorviNix.S1.PDN.Repository
                                         // derived: true if "experiencia" is missing or empty,
                                         // false if it holds items. The flag is inserted first so
                                         // it leads the section.
-                                        bool ningunoExiste = documento.Value.ToBsonDocument().TryGetValue("ninguno", out BsonValue assignedtoValue);
+                                        bool ningunoExiste = documento.Value.ToBsonDocument().TryGetValue("ninguno", out _);
 
                                         if (!ningunoExiste)
                                         {
@@ -228,7 +228,7 @@ namespace TorviNix.S1.PDN.Repository
                                         
                                         // A bienesInmuebles section without its own flag is marked
                                         // as having entries. The array is not inspected here.
-                                        bool ningunoExiste = documento.Value.ToBsonDocument().TryGetValue("ninguno", out BsonValue assignedtoValue);
+                                        bool ningunoExiste = documento.Value.ToBsonDocument().TryGetValue("ninguno", out _);
                                         if (!ningunoExiste)
                                         {
                                             obtenerDatos.InsertAt(0, new BsonElement("ninguno", false));
@@ -264,8 +264,8 @@ namespace TorviNix.S1.PDN.Repository
 
                     // A missing actividadAnualAnterior section is published as "not a public
                     // servant in the previous year".
-                    bool activudadAnualAnterior = situacionPatrimonial.TryGetValue("actividadAnualAnterior", out BsonValue assignedtoValueAA);
-                    if (!activudadAnualAnterior)
+                    bool existeActividadAnualAnterior = situacionPatrimonial.TryGetValue("actividadAnualAnterior", out _);
+                    if (!existeActividadAnualAnterior)
                     {
                         situacionPatrimonial.AddRange(new BsonDocument("actividadAnualAnterior", new BsonDocument("servidorPublicoAnioAnterior", false)));
                     }
@@ -284,7 +284,7 @@ namespace TorviNix.S1.PDN.Repository
                         // The check is against the raw document from the database. A section
                         // stored there but skipped by the name lists above would make the
                         // GetElement lookup below throw.
-                        var existeObjeto = coleccion.Contains(obi.Objeto);
+                        var existeObjeto = declaracionGuardada.Contains(obi.Objeto);
                         if (!existeObjeto)
                         {
                             // An absent section becomes { ninguno: true }, plus an empty list
@@ -361,13 +361,13 @@ namespace TorviNix.S1.PDN.Repository
                         // ObtenerPublicos returns documents. Any one containing an "error" field
                         // turns this declaration into a single 400 entry whose location is that
                         // field's value.
-                        var prueba = this.procesarPrivados.ObtenerPublicos(bsonElements);
+                        var publicos = this.procesarPrivados.ObtenerPublicos(bsonElements);
 
-                        bool contieneError = prueba.Any(p => p.Contains("error"));
+                        bool contieneError = publicos.Any(p => p.Contains("error"));
 
                         if (contieneError)
                         {
-                            var elementoConError = prueba.FirstOrDefault(p => p.Contains("error"));
+                            var elementoConError = publicos.FirstOrDefault(p => p.Contains("error"));
                             BsonValue valorError = elementoConError["error"];
                             nombre = valorError.ToString();
                             ResError errorResponse = new ResError { code = 400, message =   " Error en la declaración con el id:" + this.idDec + " en " + nombre};
@@ -375,14 +375,12 @@ namespace TorviNix.S1.PDN.Repository
                         }
                         else
                         {
-                            foreach (var element in prueba)
+                            foreach (var element in publicos)
                             {
 
                                 // Deserialized to dynamic so the caller can serialize the record
                                 // as plain JSON.
-                                var myClass = BsonSerializer.Deserialize<dynamic>(element);
-
-                                listaDocumento.Add(myClass);
+                                listaDocumento.Add(BsonSerializer.Deserialize<dynamic>(element));
                             }
 
                         }
@@ -438,16 +436,16 @@ namespace TorviNix.S1.PDN.Repository
                         bool existeTipoOperacion = element.TryGetValue("tipoOperacion", out BsonValue tipoOperacion);
                         if (existeTipoOperacion)
                         {
-                            var valorx = "";
+                            var operacion = "";
                             if (!tipoOperacion.IsBsonNull)
                             {
-                                valorx = tipoOperacion.ToString();
+                                operacion = tipoOperacion.ToString();
                             }
 
             
 
 
-                            if (valorx.Equals("AGREGAR") || valorx.Equals("MODIFICAR") || valorx.Equals("SIN_CAMBIOS") || valorx.Equals("BAJA"))
+                            if (operacion.Equals("AGREGAR") || operacion.Equals("MODIFICAR") || operacion.Equals("SIN_CAMBIOS") || operacion.Equals("BAJA"))
                             {
                                  
                                 if (element.TryGetValue("porcentajeParticipacion", out BsonValue participacion))
@@ -600,9 +598,8 @@ namespace TorviNix.S1.PDN.Repository
                                     resultado.AddRange(new BsonDocument(nombreElemento, valor));
 
                                 }
-                                catch (Exception e)
+                                catch (Exception)
                                 {
-                                    string error =  e.Message;
                                 }
                                
                                 
@@ -615,9 +612,8 @@ namespace TorviNix.S1.PDN.Repository
 
                                     resultado.AddRange(new BsonDocument(nombreElemento, valor));
                                 }
-                                catch (Exception e)
+                                catch (Exception)
                                 {
-                                    string error = e.Message;
                                 }
                             } else {
 
@@ -770,7 +766,7 @@ namespace TorviNix.S1.PDN.Repository
             {
                 try
                 {
-                    var se = documento.GetElement(arregloRequeridos[i]);
+                    documento.GetElement(arregloRequeridos[i]);
 
                 }
                 catch (Exception)
@@ -892,16 +888,16 @@ namespace TorviNix.S1.PDN.Repository
         public List<string> Interes()
         {
 
-            List<string> situacionPatrimonial = new List<string>();
-            situacionPatrimonial.Add("participacion");
-            situacionPatrimonial.Add("participacionTomaDecisiones");
-            situacionPatrimonial.Add("apoyos");
-            situacionPatrimonial.Add("representacion");
-            situacionPatrimonial.Add("clientesPrincipales");
-            situacionPatrimonial.Add("beneficiosPrivados");
-            situacionPatrimonial.Add("fideicomisos");
+            List<string> interes = new List<string>();
+            interes.Add("participacion");
+            interes.Add("participacionTomaDecisiones");
+            interes.Add("apoyos");
+            interes.Add("representacion");
+            interes.Add("clientesPrincipales");
+            interes.Add("beneficiosPrivados");
+            interes.Add("fideicomisos");
 
-            return situacionPatrimonial;
+            return interes;
 
         }
     }
